@@ -71,9 +71,23 @@ namespace ExeLiveness.Tests
             Assert.InRange(weekEnd, sysTime.AddDays(7), DateTime.Now.AddDays(7));
 
             LivenessInfor.Mgr.SV_UpdateUserInfo(700, sysTime, ref live, out error);
-            Assert.Equal(100, live.dailiLive);
+            Assert.Equal(150, live.dailiLive);
             Assert.Equal(600, live.day7Live);
             Assert.Equal(weekEnd, live.day7Time);
+        }
+
+        [Fact]
+        public void DailyRewardsReachTheCapOfOneHundredFifty()
+        {
+            string error;
+            EggLiveInfo live = default(EggLiveInfo);
+            LivenessInfor.Mgr.SV_UpdateUserInfo(100, DateTime.Now, ref live, out error);
+            LivenessInfor.Mgr.SV_UpdateUserInfo(115, DateTime.Now, ref live, out error);
+            Assert.Equal(150, live.dailiLive);
+            for (int P = LiveID.daili_1; P < LiveID.daili_num; P++)
+            {
+                Assert.Equal("ok", GotReward(P, ref live));
+            }
         }
 
         [Fact]

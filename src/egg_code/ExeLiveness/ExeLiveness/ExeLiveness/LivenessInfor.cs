@@ -456,7 +456,7 @@ namespace ExeLiveness
         }
         private void UpdateLiveKer(int gotLive, DateTime sysTime, ref EggLiveInfo userInfo)
         {
-            int dailiLiveLimit = 100;
+            int dailiLiveLimit = 150;
             int day7LiveLimit = 600;
             userInfo.lastUpdate = DateTime.Now;
             userInfo.dailiLive = Math.Min(userInfo.dailiLive + gotLive, dailiLiveLimit);
