@@ -251,7 +251,7 @@ namespace ExeLiveness
         {
             Console.WriteLine(this.ToString() + "\n" + rewardInfo.ToSerializa());
             bool isGot = false;
-            int currSld = 0;
+            int currLive = 0;
             switch (rewardInfo._id)
             {
                 case LiveID.daili_1:
@@ -260,7 +260,7 @@ namespace ExeLiveness
                 case LiveID.daili_4:
                 case LiveID.daili_5:
                     {
-                        currSld = this.dailiLive;
+                        currLive = this.dailiLive;
                         if ((this.gotDailiReward & (1 << rewardInfo._id)) != 0)
                         {
                             isGot = true;
@@ -270,7 +270,7 @@ namespace ExeLiveness
                 case LiveID.day7_1:
                 case LiveID.day7_2:
                     {
-                        currSld = this.day7Live;
+                        currLive = this.day7Live;
                         if ((this.gotDay7Reward & (1 << (rewardInfo._id - LiveID.day7_1))) != 0)
                         {
                             isGot = true;
@@ -280,7 +280,7 @@ namespace ExeLiveness
             }
             if (isGot)
                 return 2;
-            if (currSld < rewardInfo._plat)
+            if (currLive < rewardInfo._plat)
                 return 0;
             return 1;
         }
