@@ -115,23 +115,23 @@ namespace ExeLiveness
         }
         private DailiQuestInfor()
         {
-            mQuestInfos = new QuestInfo[] { new QuestInfo(0, 100, 0, 5, 0, 1), 
-                                            new QuestInfo(1, 100, 0, 10, 0, 5), 
-                                            new QuestInfo(2, 100, 0, 20, 0, 1), 
-                                            new QuestInfo(3, 100, 0, 15, 0, 1), 
-                                            new QuestInfo(4, 100, 0, 10, 0, 20), 
-                                            new QuestInfo(5, 100, 0, 20, 0, 1), 
-                                            new QuestInfo(6, 100, 0, 15, 0, 1), 
-                                            new QuestInfo(7, 100, 0, 25, 0, 1), 
-                                            new QuestInfo(8, 100, 0, 10, 0, 8), 
-                                            new QuestInfo(9, 100, 0, 10, 0, 40), 
-                                            new QuestInfo(10, 100, 0, 15, 0, 1), 
-                                            new QuestInfo(11, 100, 0, 15, 0, 1), 
-                                            new QuestInfo(12, 100, 0, 5, 0, 1), 
-                                            new QuestInfo(13, 100, 0, 10, 0, 1), 
-                                            new QuestInfo(14, 100, 0, 10, 0, 1),
-                                            new QuestInfo(15, 100, 0, 10, 0, 3000),
-                                            new QuestInfo(16, 100, 0, 10, 0, 100) };
+            mQuestInfos = new QuestInfo[] { new QuestInfo(questID.drawEgg, 100, 0, 5, 0, 1), 
+                                            new QuestInfo(questID.singleWave, 100, 0, 10, 0, 5), 
+                                            new QuestInfo(questID.allfreeGame, 100, 0, 20, 0, 1), 
+                                            new QuestInfo(questID.itemGame, 100, 0, 15, 0, 1), 
+                                            new QuestInfo(questID.gotCrown, 100, 0, 10, 0, 20), 
+                                            new QuestInfo(questID.teamGame, 100, 0, 20, 0, 1), 
+                                            new QuestInfo(questID.arenaGame, 100, 0, 15, 0, 1), 
+                                            new QuestInfo(questID.arenaMvp, 100, 0, 25, 0, 1), 
+                                            new QuestInfo(questID.aced, 100, 0, 10, 0, 8), 
+                                            new QuestInfo(questID.beat, 100, 0, 10, 0, 40), 
+                                            new QuestInfo(questID.useHammer, 100, 0, 15, 0, 1), 
+                                            new QuestInfo(questID.share, 100, 0, 15, 0, 1), 
+                                            new QuestInfo(questID.likeUser, 100, 0, 5, 0, 1), 
+                                            new QuestInfo(questID.addoneFrd, 100, 0, 10, 0, 1), 
+                                            new QuestInfo(questID.playWithFrd, 100, 0, 10, 0, 1),
+                                            new QuestInfo(questID.costCoin, 100, 0, 10, 0, 3000),
+                                            new QuestInfo(questID.costRuby, 100, 0, 10, 0, 100) };
         }
         public void SV_UpdateUserQuest(EggDailiQuest got, DateTime sysTime, ref EggDailiQuest userInfo, out string error)
         {
@@ -366,13 +366,13 @@ namespace ExeLiveness
         #region INIT
         private LivenessInfor()
         {
-            mRewardInfo = new LiveRewardInfo[] { new LiveRewardInfo(0, 500, 0, 0, 0, 15),
-                                                 new LiveRewardInfo(1, 1000, 0, 0, 16, 40),
-                                                 new LiveRewardInfo(2, 1500, 0, 0, 41, 70),
-                                                 new LiveRewardInfo(3, 2000, 0, 0, 71, 100),
-                                                 new LiveRewardInfo(4, 3000, 0, 0, 101, 150),
-                                                 new LiveRewardInfo(5, 5000, 20, 0, 0, 250),
-                                                 new LiveRewardInfo(6, 10000, 20, 0, 251, 600)
+            mRewardInfo = new LiveRewardInfo[] { new LiveRewardInfo(LiveID.daili_1, 500, 0, 0, 0, 15),
+                                                 new LiveRewardInfo(LiveID.daili_2, 1000, 0, 0, 16, 40),
+                                                 new LiveRewardInfo(LiveID.daili_3, 1500, 0, 0, 41, 70),
+                                                 new LiveRewardInfo(LiveID.daili_4, 2000, 0, 0, 71, 100),
+                                                 new LiveRewardInfo(LiveID.daili_5, 3000, 0, 0, 101, 150),
+                                                 new LiveRewardInfo(LiveID.day7_1, 5000, 20, 0, 0, 250),
+                                                 new LiveRewardInfo(LiveID.day7_2, 10000, 20, 0, 251, 600)
             };
         }
 
