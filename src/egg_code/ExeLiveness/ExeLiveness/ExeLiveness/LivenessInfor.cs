@@ -91,8 +91,7 @@ namespace ExeLiveness
             string ruby = this._ruby != 0 ? "c:" + this._ruby.ToString() + "," : string.Empty;
             string live = this._live != 0 ? "d:" + this._live.ToString() + "," : string.Empty;
             string target = this._target != 0 ? "f:" + this._target.ToString() : string.Empty;
-            string result = string.Format("{0}{1}{2}{3}{4};", id, coin, ruby, live, target);
-            return result;
+            return string.Format("{0}{1}{2}{3}{4};", id, coin, ruby, live, target);
         }
     }
     public class DailiQuestInfor
@@ -333,8 +332,7 @@ namespace ExeLiveness
             string part = this._part != 0 ? "d:" + this._part.ToString() + "," : string.Empty;
             string floor = this._floor != 0 ? "e:" + this._floor.ToString() + "," : string.Empty;
             string plat = this._plat != 0 ? "f:" + this._plat.ToString() : string.Empty;
-            string result = string.Format("{0}{1}{2}{3}{4}{5}", id, coin, ruby, part, floor, plat);
-            return result;
+            return string.Format("{0}{1}{2}{3}{4}{5}", id, coin, ruby, part, floor, plat);
         }
     }
     public class LivenessInfor
